@@ -477,8 +477,6 @@ public class Brains : MonoBehaviour, IColorReceiver
                 if (!configMenu)
                 {
                     UIController.instance.ShowPanel(UIController.Panels.Config, false);
-                    // configMenu is set here but never cleared in this method, so later Tab
-                    // presses in this scene only hide the panels.
                     configMenu = true;
                 }
                 else

@@ -55,9 +55,7 @@ public class ConfigLoader
 		cameraPosition = new Vector3 (jObj ["cameraHorizontalPosition"].AsFloat, 0, -jObj ["cameraDistance"].AsFloat);
         secondsToRotateMode = jObj["secondsToRotateMode"].AsFloat;
         backgroundColor = new Color(jObj["backgroundColorRGB"][0].AsFloat, jObj["backgroundColorRGB"][1].AsFloat, jObj["backgroundColorRGB"][2].AsFloat);
-        // This key is textColorRGB, but getConfigurationObject and JsonUtility write the field as
-        // textColor, so a default saved by saveAsDefault loads back with black text.
-        textColor = new Color(jObj["textColorRGB"][0].AsFloat, jObj["textColorRGB"][1].AsFloat, jObj["textColorRGB"][2].AsFloat);
+        textColor = new Color(jObj["textColor"][0].AsFloat, jObj["textColor"][1].AsFloat, jObj["textColor"][2].AsFloat);
         secondsPerPoem = jObj["secondsPerPoem"].AsInt;
     }
 
@@ -150,8 +148,6 @@ public class ConfigLoader
 
         Configuration config = getConfigurationObject();
 
-        // Field names are taken from Configuration; backgroundColorRGB matches the key the loading
-        // constructor reads, but textColor does not match textColorRGB.
         string configJson = JsonUtility.ToJson(config);
 
         File.WriteAllText(configFile, configJson);

@@ -273,6 +273,12 @@ public class MouseHandler : MonoBehaviour
                     }
                     
                     
+                    // Bounce the camera back to its original position
+                    if (Brains.brain.selectedNode != null)
+                    {
+                        CameraNavigation.instance.bounceBack();
+                    }
+
                     // Runs after the editor has committed or cancelled its node, so that work
                     // applies to the current selection before it is cleared.
                     Brains.brain.ClearSelection();
@@ -284,11 +290,6 @@ public class MouseHandler : MonoBehaviour
                         UIController.instance.ShowEdittingHints(false);
                     }
 
-                    // Bounce the camera back to its original position
-                    if (Brains.brain.selectedNode != null)
-                    {
-                        CameraNavigation.instance.bounceBack();
-                    }
                     break;
             }
             mode = NOTHING;
