@@ -20,7 +20,6 @@ namespace UnityEngine
         public static bool GetKeyDown(string name) => down.Contains(name);
         public static bool GetKeyUp(string name) => up.Contains(name);
         public static bool GetButton(string buttonName) => held.Contains(buttonName.ToLowerInvariant());
-        public static bool GetMouseButton(int button) => buttons[button];
         public static bool GetMouseButtonDown(int button) => buttonsDown[button];
         public static bool GetMouseButtonUp(int button) => buttonsUp[button];
         public static float GetAxis(string axisName) => axisName == "Mouse ScrollWheel" ? scroll : 0;

@@ -24,11 +24,11 @@ namespace UnityEngine
         }
     }
 
-    public class Collider : Component
+    public abstract class Collider : Component
     {
         public bool isTrigger;
-        internal virtual Bounds WorldBox() => new Bounds(transform.position, Vector3.zero);
-        internal virtual bool Raycast(Ray ray, out float distance) => WorldBox().IntersectRay(ray, out distance);
+        internal abstract Bounds WorldBox();
+        internal abstract bool Raycast(Ray ray, out float distance);
     }
 
     public class BoxCollider : Collider
@@ -66,15 +66,12 @@ namespace UnityEngine
     {
         public Vector3 origin, direction;
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float distance) => origin + direction * distance;
     }
 
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
         public float distance;
-        public Transform transform => collider.transform;
     }
 
     public static class Physics
@@ -85,7 +82,7 @@ namespace UnityEngine
             hitInfo = default;
             foreach (Collider c in Player.Components<Collider>())
                 if (c.Raycast(ray, out float d) && d <= maxDistance && (hitInfo.collider == null || d < hitInfo.distance))
-                    hitInfo = new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d) };
+                    hitInfo = new RaycastHit { collider = c, distance = d };
             return hitInfo.collider != null;
         }
 

@@ -24,7 +24,6 @@ namespace UnityEngine
         }
 
         public void SetPixel(int x, int y, Color color) => pixels[y * width + x] = color;
-        public Color GetPixel(int x, int y) => pixels[y * width + x];
         // Unity uploads the pixels to the graphics card here; there is none.
         public void Apply() { }
     }
@@ -65,7 +64,6 @@ namespace UnityEngine
     {
         readonly Vector3[] positions = new Vector3[2];
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
-        public Vector3 GetPosition(int index) => positions[index];
     }
 
     public class CanvasGroup : Component
