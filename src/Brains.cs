@@ -495,7 +495,7 @@ public class Brains : MonoBehaviour, IColorReceiver
         // SelectNode always set both together.
         if (Input.GetKeyUp("r") && selectedNode != null && mode == Brains.Mode.Edit && PoemEditor.instance.mode == PoemEditor.EditorModes.Sleep)
         {
-            poem.rootNodeId = selected.getUID();
+            poem.setRootNode(selected);
             Debug.Log("Selected root node");
         }
 

@@ -100,6 +100,7 @@ public class JobTests : Session
         Click(2);
         Run("key r");
         Assert.Equal(Poem.nodes[2].getUID(), Poem.rootNodeId);
+        Assert.Equal((true, false), (Node(2).GetComponent<NodeBehaviour>().rootNodeAnimation.activeSelf, Node(0).GetComponent<NodeBehaviour>().rootNodeAnimation.activeSelf));
         Run("key ctrl+o");
         Assert.True(Panel(Panels.Load).activeSelf);
     }
