@@ -93,11 +93,12 @@ namespace UnityEngine
             Player.Components<Rigidbody>().ForEach(b => b.Step(dt));
             var colliders = Player.Components<Collider>();
             var boxes = colliders.Select(c => c.WorldBox()).ToList();
+            var bodies = colliders.Select(c => c.GetComponent<Rigidbody>() != null).ToList();
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
                     Collider a = colliders[i], b = colliders[j];
-                    if ((a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && (a.GetComponent<Rigidbody>() != null || b.GetComponent<Rigidbody>() != null)
+                    if ((a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && (bodies[i] || bodies[j])
                         && boxes[i].Intersects(boxes[j]))
                     {
                         Player.SendAll(a.gameObject, "OnTriggerStay", b);
