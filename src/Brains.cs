@@ -33,6 +33,8 @@ public class Brains : MonoBehaviour, IColorReceiver
     bool playlistMode = false;
     string[] allPoems;
     int currentPlaylistPoem;
+    Coroutine playlist;
+    Coroutine loading;
     public string newNodeText = "New node.";
 
     // Code smells
@@ -105,8 +107,9 @@ public class Brains : MonoBehaviour, IColorReceiver
         poem.setConfig(config.getConfigurationObject());
 
         // Colours are reapplied after every scene load, because the camera and nodes in the new
-        // scene start with their own colours.
-        SceneManager.sceneLoaded += (a, b) => { SetBackgroundColor(); SetTextColor(); };
+        // scene start with their own colours. Only the kept instance subscribes.
+        if (brain == this)
+            SceneManager.sceneLoaded += (a, b) => { SetBackgroundColor(); SetTextColor(); };
 
         isPoemReady = false;
 
@@ -123,8 +126,9 @@ public class Brains : MonoBehaviour, IColorReceiver
         return mode;
     }
     /// <summary>
-    /// Turning playlist mode on takes a fresh list of saved poems and starts again from the first;
-    /// turning it off only clears the flag, and the running loop ends after its current wait.
+    /// Turning playlist mode on takes a fresh list of saved poems and starts again from the first,
+    /// stopping a loop that is still in its wait; turning it off only clears the flag, and the
+    /// running loop ends after its current wait.
     /// </summary>
     public void SetPlaylistMode(bool value)
     {
@@ -133,7 +137,9 @@ public class Brains : MonoBehaviour, IColorReceiver
         {
             allPoems = DataAccessLayer.GetSavedPoems().ToArray();
             currentPlaylistPoem = 0;
-            StartCoroutine(Play());
+            if (playlist != null)
+                StopCoroutine(playlist);
+            playlist = StartCoroutine(Play());
         }
     }
 
@@ -449,6 +455,10 @@ public class Brains : MonoBehaviour, IColorReceiver
 
     public void ExitToMenu()
     {
+        // The playlist and a running load would go on into the menu on this kept object.
+        SetPlaylistMode(false);
+        if (loading != null)
+            StopCoroutine(loading);
         Brains.brain.ClearPoem();
         setMode(Brains.Mode.Menu);
         SceneManager.LoadScene("Opening screen");
@@ -702,12 +712,14 @@ public class Brains : MonoBehaviour, IColorReceiver
 
     /// <summary>
     /// isPoemReady is cleared at once so FixedUpdate stops applying forces while the coroutine
-    /// rebuilds the scene.
+    /// rebuilds the scene. A load still running is stopped first, as both would share poem.
     /// </summary>
     public void Load(string filename)
     {
         isPoemReady = false;
-        StartCoroutine(_Load(filename));
+        if (loading != null)
+            StopCoroutine(loading);
+        loading = StartCoroutine(_Load(filename));
     }
 
     /// <summary>
@@ -813,7 +825,7 @@ public class Brains : MonoBehaviour, IColorReceiver
         {
             author_string = poem.author + ", " + poem.year;
         }
-        else if(poem.author != String.Empty && poem.year == 0)
+        else if(poem.author != String.Empty && poem.year <= 0)
         {
             author_string = poem.author;
         }

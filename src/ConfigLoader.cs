@@ -72,9 +72,7 @@ public class ConfigLoader
         this.pickingRayLength = 400;
         this.mouseSpinSpeed = 0.4f;
         this.secondsToRotateMode = 10;
-        // These defaults put the camera at positive z, while positions read from a file end up at
-        // negative z.
-        this.cameraPosition = new Vector3(19.6f, 0f, 43.25f);
+        this.cameraPosition = new Vector3(19.6f, 0f, -43.25f);
         this.backgroundColor = new Color(210f / 255f, 210f / 255f, 210f / 255f); //grey
         this.textColor = new Color(50f / 255f, 50f / 255f, 50f / 255f); //black
         this.secondsPerPoem = 60;

@@ -36,9 +36,8 @@ public class ConnectionBehaviour : MonoBehaviour
             lineRenderer.SetPosition(0, origin.position + ConnectionToNodeAdjustment);
             lineRenderer.SetPosition(1, destination.position + ConnectionToNodeAdjustment);
 
-            // Operator precedence adds the adjustment once and subtracts it once, so the
-            // adjustment cancels and the vector runs from destination to origin.
-            Vector3 vector = origin.position + ConnectionToNodeAdjustment - destination.position + ConnectionToNodeAdjustment;
+            // The adjustment moves both ends alike, so the vector runs from destination to origin.
+            Vector3 vector = (origin.position + ConnectionToNodeAdjustment) - (destination.position + ConnectionToNodeAdjustment);
             float distance = vector.magnitude;
 
             Quaternion q = Quaternion.LookRotation(vector);

@@ -47,8 +47,8 @@ public static class DataAccessLayer
             BinaryFormatter bf = new BinaryFormatter();
 
             // The file name comes only from the title, so two poems whose titles clean to the same
-            // name overwrite each other; the stream is not closed if Serialize throws.
-            FileStream file = File.Create(path + "/" + PoemTitleToFilename(poem));
+            // name overwrite each other.
+            using FileStream file = File.Create(path + "/" + PoemTitleToFilename(poem));
             Debug.Log("Saved to: " + path + "/" + PoemTitleToFilename(poem));
             bf.Serialize(file, poem);
             file.Close();
@@ -72,7 +72,7 @@ public static class DataAccessLayer
             {
                 BinaryFormatter bf = new BinaryFormatter();
                 bf.Binder = new PoemBinder();
-                FileStream file = File.Open(path + "/" + filename, FileMode.Open);
+                using FileStream file = File.Open(path + "/" + filename, FileMode.Open);
                 Poem poem = (Poem)bf.Deserialize(file);
                 file.Close();
                 return poem;

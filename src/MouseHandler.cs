@@ -102,12 +102,7 @@ public class MouseHandler : MonoBehaviour
     // Stop rotating the scene
     void ClickUpLeft()
     {
-        // A quick right click (shorter than the delay) never clears dragLeft, so rotation goes on
-        // until a longer press is released.
-        if(Time.time > downTime + dragDetectionDelay)
-        {
-            dragLeft = false;
-        }
+        dragLeft = false;
     }
 
     // Rotate the scene (this entire thing)
@@ -341,7 +336,8 @@ public class MouseHandler : MonoBehaviour
             {
                 ClickDown();
             }
-            if (Input.GetMouseButtonUp(0) && !EventSystem.current.IsPointerOverGameObject()) // 0 == LeftMouseButtonClick
+            // A press that began in the world ends on release, even over a UI element.
+            if (Input.GetMouseButtonUp(0) && (drag || !EventSystem.current.IsPointerOverGameObject())) // 0 == LeftMouseButtonClick
             {
                 ClickUp();
             }

@@ -97,8 +97,7 @@ public class Poem
     // Returns a random node
     public Node GetRandomNode()
     {
-        // With exactly one node this returns null, the same as with none.
-        if (this.nodes.Count > 1)
+        if (this.nodes.Count > 0)
         {
             int rand = Random.Range(0, this.nodes.Count);
             return this.nodes[rand];

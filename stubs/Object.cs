@@ -127,6 +127,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) => Player.StartCoroutine(this, routine);
+        public void StopCoroutine(Coroutine routine) => Player.StopCoroutine(routine);
     }
 
     // Parents carry no rotation or scale: the world position is the parent's plus the local one.
@@ -158,7 +159,7 @@ namespace UnityEngine
 
     public class RectTransform : Transform { }
 
-    public class Coroutine { }
+    public class Coroutine { internal object routine; }
 
     public class WaitForSeconds
     {

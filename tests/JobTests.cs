@@ -54,6 +54,12 @@ public class JobTests : Session
         Click((Node(0).transform.position + Node(1).transform.position) / 2);
         Run("key backspace");
         Assert.Equal(Poem.nodes[1], Poem.connections.Single().origin);
+        GameObject line = Poem.connections[0].gameObject;
+        line.GetComponent<ConnectionBehaviour>().ConnectionToNodeAdjustment = new Vector3(0, 1, 0);
+        Node(1).transform.position = Vector3.zero;
+        Node(2).transform.position = new Vector3(3, 4, 0);
+        Run("show");
+        Assert.Equal(5, line.transform.localScale.z, 1);
 
         Click(1);
         Run("key delete");
@@ -103,6 +109,11 @@ public class JobTests : Session
         Assert.Equal((true, false), (Node(2).GetComponent<NodeBehaviour>().rootNodeAnimation.activeSelf, Node(0).GetComponent<NodeBehaviour>().rootNodeAnimation.activeSelf));
         Run("key ctrl+o");
         Assert.True(Panel(Panels.Load).activeSelf);
+
+        Run("press First", "wait 1", "key ctrl+o", "press First", "wait 9");
+        Assert.Equal(3, GameObject.FindGameObjectsWithTag("Node").Length);
+        Run("key escape", "press Cancel", "press View", "press First", "wait 1", "key escape", "press View", "wait 8");
+        Assert.True(Panel(Panels.Load).activeSelf);
     }
 
     [Fact]
@@ -141,8 +152,12 @@ public class JobTests : Session
         Run("wait 10");
         string second = Poem.title;
         Assert.Equal(new[] { "One", "Two" }, new[] { first, second }.OrderBy(t => t));
-        Run("wait 7", "key p", "wait 25");
-        Assert.Equal(second, Poem.title);
+        Run("wait 7", "key p", "key p", "wait 3");
+        Assert.Equal(first, Poem.title);
+        Run("wait 5", "key p", "wait 25");
+        Assert.Equal(first, Poem.title);
+        Run("key p", "wait 8", "key escape", "wait 25");
+        Assert.Equal(("Opening screen", 0), (Player.scene.name, Poem.nodes.Count));
     }
 
     [Fact]
@@ -180,6 +195,8 @@ public class JobTests : Session
         Assert.True(camera.x < -1);
         Run("scroll 1", "wait 2");
         Assert.True(Camera.main.transform.position.z > camera.z + 0.3f);
+        Run("down 1", "up 1", "mouse 205 5");
+        Assert.False(Brains.brain.tempForceDisable);
     }
 
     [Fact]

@@ -26,7 +26,7 @@ public class RuleTests : Session
             if (content != null)
                 File.WriteAllText("config.json", content);
             Restart();
-            Assert.Equal((4f, new Vector3(19.6f, 0, 43.25f)), (Brains.brain.config.spinSpeed, Brains.brain.config.cameraPosition));
+            Assert.Equal((4f, new Vector3(19.6f, 0, -43.25f)), (Brains.brain.config.spinSpeed, Brains.brain.config.cameraPosition));
         }
     }
 
