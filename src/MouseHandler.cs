@@ -15,10 +15,7 @@ public class MouseHandler : MonoBehaviour
 
     // World-interaction vars
     private bool drag;
-    /// <summary>
-    /// Despite the name, this is set by right-button presses, which rotate the scene.
-    /// </summary>
-    private bool dragLeft; // True while right mouse button is being held (used for rotating scene)
+    private bool dragRight; // True while right mouse button is being held (used for rotating scene)
     private float downTime;
     private Vector3 dragPosition;
 
@@ -92,21 +89,21 @@ public class MouseHandler : MonoBehaviour
     }
 
     // Start rotating the scene
-    void ClickDownLeft()
+    void ClickDownRight()
     {
         downTime = Time.time;
-        dragLeft = true;
+        dragRight = true;
         dragPosition = Input.mousePosition;
     }
 
     // Stop rotating the scene
-    void ClickUpLeft()
+    void ClickUpRight()
     {
-        dragLeft = false;
+        dragRight = false;
     }
 
     // Rotate the scene (this entire thing)
-    void DragLeft()
+    void DragRight()
     {
         Vector3 direction = Input.mousePosition - dragPosition;
         dragPosition = Input.mousePosition;
@@ -305,12 +302,12 @@ public class MouseHandler : MonoBehaviour
             }
 
             // If the right mouse button is down, we rotate
-            if (dragLeft)
+            if (dragRight)
             {
                 // Forces are switched off while rotating so nodes don't drift as the view turns,
                 // and back on once rotation ends.
                 Brains.brain.temporaryForceDisable(true);
-                DragLeft();
+                DragRight();
             }
             else 
             {
@@ -345,11 +342,11 @@ public class MouseHandler : MonoBehaviour
             // Always check for rotating the scene (right mouse button)
             if (Input.GetMouseButtonDown(1))
             {
-                ClickDownLeft();
+                ClickDownRight();
             }
             if (Input.GetMouseButtonUp(1))
             {
-                ClickUpLeft();
+                ClickUpRight();
             }
         }
     }
