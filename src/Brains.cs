@@ -235,7 +235,7 @@ public class Brains : MonoBehaviour, IColorReceiver
     /// </summary>
     public Vector3 getCenterOfMass()
     {
-        float node_count = (float)poem.nodes.Count;
+        float node_count = poem.nodes.Count;
         float x = 0;
         float y = 0;
         float z = 0;
@@ -676,7 +676,7 @@ public class Brains : MonoBehaviour, IColorReceiver
 
     public Connection CreateConnection(Node origin, Node destination)
     {
-        GameObject conn_go = Instantiate(connectionPrefab, new Vector3(0, 0, 0), Quaternion.identity) as GameObject;
+        GameObject conn_go = Instantiate(connectionPrefab, new Vector3(0, 0, 0), Quaternion.identity);
         Connection conn = new Connection(conn_go, origin, destination);
         return conn;
     }
@@ -694,7 +694,7 @@ public class Brains : MonoBehaviour, IColorReceiver
 
     public Node CreateNode(string text, Vector3 position)
     {
-        GameObject node_go = Instantiate(nodePrefab, position, Quaternion.identity) as GameObject;
+        GameObject node_go = Instantiate(nodePrefab, position, Quaternion.identity);
         Node node = new Node(node_go, text);
         return node;
     }
@@ -772,7 +772,7 @@ public class Brains : MonoBehaviour, IColorReceiver
         foreach (Node n in poem.nodes)
         {
             Vector3 position = new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f));
-            var go = Instantiate(nodePrefab, position, Quaternion.identity) as GameObject;
+            var go = Instantiate(nodePrefab, position, Quaternion.identity);
 
             //Originally these where set in Node() constructor, now
             //they are set after the constructor has been called
@@ -784,7 +784,7 @@ public class Brains : MonoBehaviour, IColorReceiver
 
         foreach (Connection c in poem.connections)
         {
-            var go = Instantiate(connectionPrefab, new Vector3(0,0,0), Quaternion.identity) as GameObject;
+            var go = Instantiate(connectionPrefab, new Vector3(0,0,0), Quaternion.identity);
 
             c.gameObject = go;
 

@@ -42,7 +42,7 @@ public class ColorPickerGenerator : MonoBehaviour, IPointerDownHandler, IDragHan
 			for (int j = 0; j < 256; j++) {
 				// Column i is saturation, row j brightness: pixel (128, 64) gets sat 0.5, bright
 				// 0.25.
-				Color col = Color.HSVToRGB ( selectedHue, (float)i / 256.0f, (float)j / 256.0f );
+				Color col = Color.HSVToRGB ( selectedHue, i / 256.0f, j / 256.0f );
 				pickerGraphic.SetPixel (i, j, col);
 			}
 		}

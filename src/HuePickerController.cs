@@ -18,7 +18,7 @@ public class HuePickerController : MonoBehaviour, IPointerDownHandler, IDragHand
 			for (int j = 0; j < 256; j++) {
 				// Hue depends only on the row: row 128 gives hue 0.5, and all 50 columns are
 				// identical.
-				Color col = Color.HSVToRGB ( (float)j / 256.0f, 1.0f, 1.0f );
+				Color col = Color.HSVToRGB ( j / 256.0f, 1.0f, 1.0f );
 				pickerGraphic.SetPixel (i, j, col);
 			}
 		}
