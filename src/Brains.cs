@@ -676,7 +676,7 @@ public class Brains : MonoBehaviour, IColorReceiver
 
     public Connection CreateConnection(Node origin, Node destination)
     {
-        GameObject conn_go = Instantiate(connectionPrefab, new Vector3(0, 0, 0), Quaternion.identity);
+        GameObject conn_go = Instantiate(connectionPrefab, Vector3.zero, Quaternion.identity);
         Connection conn = new Connection(conn_go, origin, destination);
         return conn;
     }
@@ -784,7 +784,7 @@ public class Brains : MonoBehaviour, IColorReceiver
 
         foreach (Connection c in poem.connections)
         {
-            var go = Instantiate(connectionPrefab, new Vector3(0,0,0), Quaternion.identity);
+            var go = Instantiate(connectionPrefab, Vector3.zero, Quaternion.identity);
 
             c.gameObject = go;
 

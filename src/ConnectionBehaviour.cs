@@ -45,7 +45,7 @@ public class ConnectionBehaviour : MonoBehaviour
             BoxCollider collider = (BoxCollider)this.gameObject.GetComponent<Collider>();
             // The object sits at the origin node and faces along the vector; with z scaled to the
             // distance, a local z centre of -distance/2 times 1/distance becomes -0.5.
-            this.gameObject.transform.position = new Vector3(origin.position.x , origin.position.y , origin.position.z);
+            this.gameObject.transform.position = origin.position;
             this.gameObject.transform.localScale = new Vector3(1, 1, distance);
             float multi = 1.0f/ this.gameObject.transform.localScale.z;
             collider.center = new Vector3(1,ColliderAdjustment,(-distance / 2.0f) * multi);

@@ -29,7 +29,7 @@ public class MouseHandler : MonoBehaviour
     void Start()
     {
         camRB = cameraObject.GetComponent<Rigidbody>();
-        camOrigin = new Vector3(cameraObject.transform.position.x, cameraObject.transform.position.y, cameraObject.transform.position.z);
+        camOrigin = cameraObject.transform.position;
 
     }
 

@@ -43,7 +43,7 @@ public class NodeBehaviour : MonoBehaviour
     {
         if (Brains.brain.forcesActive)
         {
-            Vector3 origin = new Vector3(0, 0, 0);
+            Vector3 origin = Vector3.zero;
             origin = origin - gameObject.transform.position;
             origin.Normalize();
             // Force of fixed size toward the world origin, whatever the distance; a node exactly
