@@ -28,8 +28,7 @@ public class Node
         this.SetText("");
         // A fresh GUID per node; NodeBehaviour.nodeId is how a clicked object is mapped back to
         // its node.
-        Guid id = Guid.NewGuid();
-        this.UID = id.ToString();
+        this.UID = Guid.NewGuid().ToString();
         NodeBehaviour behaviour = this.gameObject.GetComponent<NodeBehaviour>();
         behaviour.nodeId = this.UID;
         cursor = false;
@@ -39,8 +38,7 @@ public class Node
     {
         this.gameObject = g;
         this.SetText(text);
-        Guid id = Guid.NewGuid();
-        this.UID = id.ToString();
+        this.UID = Guid.NewGuid().ToString();
         NodeBehaviour behaviour = this.gameObject.GetComponent<NodeBehaviour>();
         behaviour.nodeId = this.UID;
         this.cursor = false;
