@@ -150,8 +150,8 @@ public class Poem
             }
 
             this.rootNodeId = n.getUID();
-            NodeBehaviour behaviour2 = n.GetGameObject().GetComponent<NodeBehaviour>();
-            behaviour2.rootNodeAnimation.SetActive(true);
+            NodeBehaviour rootBehaviour = n.GetGameObject().GetComponent<NodeBehaviour>();
+            rootBehaviour.rootNodeAnimation.SetActive(true);
         }
     }
 
